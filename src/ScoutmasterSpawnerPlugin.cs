@@ -62,7 +62,7 @@ namespace SeekerScoutmaster
             }
 
             // Pick a random player
-            var randomPlayer = players[UnityEngine.Random.Range(0, players.Length)];
+            var randomPlayer = players[Random.Range(0, players.Length)];
 
             // Get that player's character object
             if (!PlayerHandler.TryGetCharacter(randomPlayer.ActorNumber, out var targetCharacter))
