@@ -74,9 +74,8 @@ namespace SeekerScoutmaster
             // Spawn Scoutmaster near the player
             Vector3 offset = new Vector3(Random.Range(-3f, 3f), 0, Random.Range(-3f, 3f));
             Vector3 spawnPos = targetCharacter.transform.position + offset;
-            Quaternion spawnRot = Quaternion.identity;
 
-            GameObject scoutmasterObj = PhotonNetwork.InstantiateRoomObject("Character_Scoutmaster", spawnPos, spawnRot);
+            GameObject scoutmasterObj = PhotonNetwork.InstantiateRoomObject("Character_Scoutmaster", spawnPos, Quaternion.identity);
             Logger.LogInfo($"Spawned Scoutmaster near player {randomPlayer.NickName}.");
 
             // Wait one frame to let Scoutmaster initialize
